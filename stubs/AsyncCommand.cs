@@ -50,7 +50,7 @@ namespace Nova.Lct.Framework.Common.Other.AsyncCommand
         }
 
         /// <summary>
-        /// 依次执行命令，每个命令前先报告其提示，返回最后一个命令的结果
+        /// 依次执行命令，每个命令前先报告它的序号，返回最后一个命令的结果
         /// </summary>
         internal static ResultData Run(List<Func<object[], ResultData>> commands, object[] args, Action<int> beforeCommand)
         {
