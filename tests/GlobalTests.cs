@@ -13,12 +13,11 @@ namespace QuateRel.Tests
 {
     public class GlobalTests
     {
-        // 已注册、COM1 下有一张扫描板(发送卡 0、网口 0、扫描板 0)的服务替身
+        // 已注册、有 COM1 通讯口(一张扫描板)的服务替身
         static LCTServerStandIn NewServer()
         {
             var server = new LCTServerStandIn() { IsRegisted = true };
             server.EquipmentTable["COM1"] = new EquipmentInfo() { EquipTypeCount = 1 };
-            server.SetRegisters("COM1", 0, 0, 0, 0);
             return server;
         }
 
