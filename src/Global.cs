@@ -245,6 +245,7 @@ namespace QuateRel
                         Thread.Sleep(1000);
                     }
                 }
+                pFlasher.Dispose();
             }
         }
         #endregion
@@ -489,6 +490,7 @@ namespace QuateRel
             {
                 MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
                 byte[] fileBytes = md5.ComputeHash(bytedata);
+                md5.Dispose();
                 StringBuilder bulder = new StringBuilder();
                 // Each byte becomes two lowercase hex digits, giving a 32-character string.
                 for (int i = 0; i < fileBytes.Length; i++)
