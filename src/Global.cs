@@ -300,7 +300,7 @@ namespace QuateRel
                 // Argument layout for this branch: 0 command list, 1 prompt texts (first one is
                 // shown), 2 result converter, 3 command arguments, 4 owner form, 5 show-cancel
                 // flag.
-                UIAsyncCommand aync = new UIAsyncCommand(
+                UIAsyncCommand asyncCmd = new UIAsyncCommand(
                     args[0] as List<Func<object[], ResultData>>,
                     args[1] as List<string>,
                     (resultData) =>
@@ -315,7 +315,7 @@ namespace QuateRel
                 // Execute is started before the modal dialog opens; ShowDialog blocks until the
                 // completion callback closes the dialog, so objArgs is set by the time this
                 // returns.
-                aync.Execute();
+                asyncCmd.Execute();
                 //显示等待窗体
                 ProcessHelper.ShowProcessForm(args[4] as Form, (args[1] as List<string>)[0], (bool)args[5]);
             }
@@ -463,7 +463,7 @@ namespace QuateRel
             }
             else
             {
-                UIAsyncCommand aync = new UIAsyncCommand(
+                UIAsyncCommand asyncCmd = new UIAsyncCommand(
                     args[0] as List<Func<object[], ResultData>>,
                     args[1] as List<string>,
                     (resultData) =>
@@ -475,7 +475,7 @@ namespace QuateRel
                      null,
                      args[3] as object[],
                      ProcessHelper.ResetProcessFormText);
-                aync.Execute();
+                asyncCmd.Execute();
                 //显示等待窗体
                 ProcessHelper.ShowProcessForm1(args[4] as Form, (args[1] as List<string>)[0], (bool)args[5]);
             }
@@ -491,13 +491,13 @@ namespace QuateRel
                 MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
                 byte[] fileBytes = md5.ComputeHash(bytedata);
                 md5.Dispose();
-                StringBuilder bulder = new StringBuilder();
+                StringBuilder builder = new StringBuilder();
                 // Each byte becomes two lowercase hex digits, giving a 32-character string.
                 for (int i = 0; i < fileBytes.Length; i++)
                 {
-                    bulder.Append(fileBytes[i].ToString("x2"));
+                    builder.Append(fileBytes[i].ToString("x2"));
                 }
-                return bulder.ToString();
+                return builder.ToString();
             }
             catch (Exception e)
             {
