@@ -510,11 +510,11 @@ namespace QuateRel
         #region 获取低灰系数
         public static byte GetLowGreySlopeValue(ILCTServerBaseProxy _proxy, string commPort, int senderIndex, int portIndex, int scanBdIndex)
         {
-            var replayData = CommonReceiveCommand(_proxy, commPort, DeviceTypes.Scanner, 
+            var replyData = CommonReceiveCommand(_proxy, commPort, DeviceTypes.Scanner, 
                 new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scanBdIndex }, (int)AddressMapping.ScannerLowGrayXbitCloseAddr, 
                 "GetScannerSoftSpace", 1);
 
-            if (replayData == null || replayData.Length == 0)
+            if (replyData == null || replyData.Length == 0)
             {
                 return 2;
             }
@@ -522,9 +522,9 @@ namespace QuateRel
             {
                 // Values above 6 are treated as invalid and replaced with the default 2, as is a
                 // missing reply.
-                if (replayData[0] <= 6)
+                if (replyData[0] <= 6)
                 {
-                    return replayData[0];
+                    return replyData[0];
                 }
                 else
                 {
@@ -538,20 +538,20 @@ namespace QuateRel
         public static GammaLowParams GetLowParamsValue(ILCTServerBaseProxy _proxy, string commPort, int senderIndex, int portIndex, int scanBdIndex)
         {
             GammaLowParams _LowParamsValue = new GammaLowParams();
-            var replayData = CommonReceiveCommand(_proxy, commPort, DeviceTypes.Scanner,
+            var replyData = CommonReceiveCommand(_proxy, commPort, DeviceTypes.Scanner,
                 new ScanBoardPosition() { SenderIndex = senderIndex, PortIndex = portIndex, ScanBdIndex = scanBdIndex }, (int)AddressMapping.ScannerSoftSpace,
                 "GetLowParamsValue", AddressMapping.ScannerSoftSpaceOccupancy);
 
             // On a failed read the parameters are returned in their default state, so callers
             // cannot tell failure from defaults except by the log.
-            if (replayData == null || replayData.Length == 0)
+            if (replyData == null || replyData.Length == 0)
             {
                 SystemLogCtrl.Error("GetLowParamsValue Error");
                 return _LowParamsValue;
             }
             else
             {
-                _LowParamsValue.ToArray(replayData);
+                _LowParamsValue.ToArray(replyData);
                 return _LowParamsValue;
             }
         }
@@ -562,7 +562,7 @@ namespace QuateRel
            ScanBoardPosition scanBoardPosition,
            int addr,
            string strTag,
-           int replayDataLen)
+           int replyDataLen)
         {
             AutoResetEvent locker = new AutoResetEvent(false);
 
@@ -584,7 +584,7 @@ namespace QuateRel
                 0,
                 SENDER_SIMPLYCOMMAND_TIMEOUT,
                 strTag,
-                replayDataLen,
+                replyDataLen,
                 null,
                 (reqt, readResult) =>
                 {
