@@ -225,7 +225,7 @@ namespace QuateRel
             // A missing file is ignored without an error.
             if (File.Exists(exeFile))
             {
-                Process pFlasher = new Process
+                Process process = new Process
                 {
                     StartInfo = new ProcessStartInfo
                     {
@@ -235,17 +235,17 @@ namespace QuateRel
                         Verb = "runas" //管理员权限运行
                     }
                 };
-                pFlasher.Start();
+                process.Start();
                 if (needExited)
                 {
                     // Polls once per second; with needExited the caller blocks until the launched
                     // program ends.
-                    while (!pFlasher.HasExited)
+                    while (!process.HasExited)
                     {
                         Thread.Sleep(1000);
                     }
                 }
-                pFlasher.Dispose();
+                process.Dispose();
             }
         }
         #endregion
@@ -489,13 +489,13 @@ namespace QuateRel
             try
             {
                 MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-                byte[] fileBytes = md5.ComputeHash(bytedata);
+                byte[] hashBytes = md5.ComputeHash(bytedata);
                 md5.Dispose();
                 StringBuilder builder = new StringBuilder();
                 // Each byte becomes two lowercase hex digits, giving a 32-character string.
-                for (int i = 0; i < fileBytes.Length; i++)
+                for (int i = 0; i < hashBytes.Length; i++)
                 {
-                    builder.Append(fileBytes[i].ToString("x2"));
+                    builder.Append(hashBytes[i].ToString("x2"));
                 }
                 return builder.ToString();
             }
