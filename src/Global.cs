@@ -209,7 +209,7 @@ namespace QuateRel
                 }
                 return flag;
             }
-            catch(Exception ex)
+            catch
             {
                 return false;
             }
